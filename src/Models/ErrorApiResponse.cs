@@ -1,0 +1,7 @@
+namespace ValraTo.Models
+{
+    public class ErrorApiResponse
+    {
+        public string Message { get; set; }
+    }
+}
