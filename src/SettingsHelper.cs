@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;
+using ValraTo.Helpers;
 using ValraTo.Networking;
 using ValraTo.Models;
 using ValraTo.Resources;
@@ -1147,7 +1148,7 @@ namespace ValraTo
 
             foreach (NetworkAdapter adapter in adapterList)
             {
-                if (adapter.Type == AdapterType.OpenVPN || adapter.Type == AdapterType.PPTP || adapter.Type == AdapterType.WireGuard)
+                if (adapter.Type == AdapterType.OpenVPN || adapter.Type == AdapterType.WindowsVPN || adapter.Type == AdapterType.WireGuard)
                 {
                     if (adapter.v4Address != null)
                         vpn4 = adapter.v4Address.ToString();
