@@ -719,7 +719,7 @@ namespace ValraTo
                             issplittunnel = true;
                             foreach (NetworkAdapter adap in NetworkAdaptersHandler.getNetworkInterfaces(false))
                             {
-                                if (adap.Type == Enums.NetworkAdapterType.Ethernet)
+                                if (adap.Type == AdapterType.LocalNetwork)
                                 {
                                     Process checkProcess = new Process();
                                     ProcessStartInfo checkStartInfo = new ProcessStartInfo();
@@ -856,7 +856,7 @@ namespace ValraTo
                             trayIcon.ShowBalloonTip(1000, "ValraTo", StaticStrings.STATUS_DISCONNECTED, trayIcon.BalloonTipIcon);
                             break;
                         case ConnectionStates.Connected:
-                            trayIcon.ShowBalloonTip(1000, "ValraTo", StaticStrings.STATUS_DISCONNECTED, trayIcon.BalloonTipIcon);
+                            trayIcon.ShowBalloonTip(1000, "ValraTo", StaticStrings.STATUS_CONNECTED, trayIcon.BalloonTipIcon);
                             break;
                     }
                 }
@@ -1269,9 +1269,10 @@ namespace ValraTo
                 }
                 connection.Disconnect();
                 DateTime now = DateTime.Now;
-                while (notdisconnected == true && DateTime.Now.CompareTo(now.AddMilliseconds(50000)) == 1)
+                while (notdisconnected == true && DateTime.Now.CompareTo(now.AddMilliseconds(50000)) < 0)
                 {
-                    System.Threading.Thread.Sleep(100);
+                    //// lets the state handlers' Dispatcher.Invoke calls run while this waits on the UI thread
+                    Application.Current.Dispatcher.Invoke(new System.Action(() => System.Threading.Thread.Sleep(100)), System.Windows.Threading.DispatcherPriority.Background);
                 }
             }
             if (serverRefreshTimer != null)
@@ -2125,9 +2126,9 @@ namespace ValraTo
                     }
                     else
                     {
-                        if (miniView != null)
+                        if (miniLocationPage != null)
                         {
-                            ((SelectLocationViewModel)miniView.DataContext).ReceiveServerUpdate();
+                            ((SelectLocationViewModel)miniLocationPage.DataContext).ReceiveServerUpdate();
                         }
                     }
                 };

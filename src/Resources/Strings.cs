@@ -91,7 +91,7 @@ namespace ValraTo.Resources
         public static string PROMPT_ON_CONNECTION_RETRY_FAIL { get; } = "Tell me when connection attempts fail";
         public static string PROMPT_ON_MINIMIZE { get; } = "Ask whether to minimize or exit";
         public static string PUBLIC_IP_LABEL { get; } = "Public IP";
-        public static string PUBLIC_IP_PROTECTED_NOTICE { get; } = "Your IP address is protected.";
+        public static string PUBLIC_IP_PROTECTED_NOTICE { get; } = "Your IP address is not protected. Connect to protect it.";
         public static string RELEASE_NOTES { get; } = "Release notes";
         public static string RESET_PROMPT { get; } = "Reset prompts";
         public static string SAVE_PASSWORD { get; } = "Save password";

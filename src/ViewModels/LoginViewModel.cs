@@ -80,9 +80,8 @@ namespace ValraTo.ViewModels
             set
             {
                 this.email = value;
-                // The Email setter raises no notification for Email itself, only for IsEmailValid
-                // through that property's setter.
                 IsEmailValid = Validator.IsEmailValid(value);
+                this.OnPropertyChanged(nameof(Email));
             }
         }
 

@@ -29,11 +29,7 @@ namespace ValraTo.Networking.VPN
 
         public bool TapAdapterExists()
         {
-            foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
-            {
-                if (adapter.Description == "TAP-Windows Adapter V9") return true;
-            }
-            return false;
+            return NetworkAdaptersHandler.TapAdapterPresent();
         }
 
         public override void Dispose()
@@ -189,7 +185,7 @@ namespace ValraTo.Networking.VPN
         public void RunOpenVPN()
         {
             string getBit = "";
-            if(App.isARM64()) getBit = "arm64";
+            if(App.isARM64()) getBit = "\\arm64";
             else getBit = Environment.Is64BitOperatingSystem ? "\\x64" : "\\x86";
             ProcessStartInfo info = new ProcessStartInfo(AppDomain.CurrentDomain.BaseDirectory + "/Resources/openvpn"+getBit+"\\openvpn.exe")
             {
