@@ -10,6 +10,7 @@
 using ValraTo.Classes;
 using ValraTo.Extensions;
 using ValraTo.Models;
+using ValraTo.Resources;
 using ValraTo.Views;
 using System;
 using System.Collections.Generic;

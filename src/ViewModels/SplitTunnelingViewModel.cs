@@ -9,6 +9,7 @@
 using ValraTo.CustomControls;
 using ValraTo.Extensions;
 using ValraTo.Models;
+using ValraTo.Resources;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
