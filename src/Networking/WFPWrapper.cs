@@ -37,13 +37,20 @@ namespace ValraTo.Networking
             });
         }
 
-        public static void BlockInternet() { Call(service => service.ExecuteCommand(BLOCK_INTERNET)); }
-        public static void UnblockInternet() { Call(service => service.ExecuteCommand(UNBLOCK_INTERNET)); }
-        public static void SplitTunnelOn() { Call(service => service.ExecuteCommand(SPLIT_TUNNEL_ON)); }
-        public static void SplitTunnelOff() { Call(service => service.ExecuteCommand(SPLIT_TUNNEL_OFF)); }
-        public static void ReloadConfig() { Call(service => service.ExecuteCommand(RELOAD_CONFIG)); }
-        public static void ReloadBlockConfig() { Call(service => service.ExecuteCommand(RELOAD_BLOCK_CONFIG)); }
-        public static void CloseEngine() { Call(service => service.ExecuteCommand(CLOSE_ENGINE)); }
+        public static void BlockInternet() { Command(BLOCK_INTERNET); }
+        public static void UnblockInternet() { Command(UNBLOCK_INTERNET); }
+        public static void SplitTunnelOn() { Command(SPLIT_TUNNEL_ON); }
+        public static void SplitTunnelOff() { Command(SPLIT_TUNNEL_OFF); }
+        public static void ReloadConfig() { Command(RELOAD_CONFIG); }
+        public static void ReloadBlockConfig() { Command(RELOAD_BLOCK_CONFIG); }
+        public static void CloseEngine() { Command(CLOSE_ENGINE); }
+
+        //// Exit stops the service and nothing else starts it again, so a command starts it first
+        static void Command(int code)
+        {
+            StartTunnelService();
+            Call(service => service.ExecuteCommand(code));
+        }
 
         static bool Call(Action<ServiceController> action)
         {
