@@ -261,6 +261,7 @@ namespace ValraTo
 
         private void trayIcon_Click(object sender, EventArgs e)
         {
+            if (((System.Windows.Forms.MouseEventArgs)e).Button != System.Windows.Forms.MouseButtons.Left) return;
             try
             {
                 System.Threading.Thread.Sleep(250);
