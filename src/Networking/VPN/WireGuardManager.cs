@@ -33,6 +33,8 @@ namespace ValraTo.Networking.VPN
                 try
                 {
                     WgPeer peer = ApiManager.GetWgPeer(server.ID);
+                    if (ConnectionState != ConnectionStates.Connecting)
+                        return;
                     DisableRetry = peer == null;
                     if (peer == null)
                     {
@@ -48,7 +50,10 @@ namespace ValraTo.Networking.VPN
                         throw new Exception("wireguard.exe /installtunnelservice returned " + exitCode);
                     using (ServiceController tunnel = new ServiceController("WireGuardTunnel$" + tunnelName))
                         tunnel.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(20));
-                    StateChanged(ConnectionStates.Connected);
+                    if (ConnectionState == ConnectionStates.Connecting)
+                        StateChanged(ConnectionStates.Connected);
+                    else
+                        Disconnect();
                 }
                 catch (Exception err)
                 {
