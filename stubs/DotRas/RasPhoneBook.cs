@@ -1,4 +1,5 @@
-// Stand-in for the DotRas library (RAS is part of Windows and not here): phone book entries kept in memory.
+// Stand-in for the DotRas library, which no package registry serves: only the members that WindowsVPNManager
+// calls; dialling over PPTP, L2TP or IKEv2 needs the real library on Windows. This file: phone book entries kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

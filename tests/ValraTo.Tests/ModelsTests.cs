@@ -49,17 +49,18 @@ namespace ValraTo.Tests
         }
 
         [Fact]
-        public void ClonesServerListCanBeReplacedWithoutTouchingOriginal()
+        public void CloneHasItsOwnServerList()
         {
             Server a = MakeServer(1, "Berlin", false, 1);
             Server b = MakeServer(2, "Munich", false, 2);
             Country germany = new Country() { Name = "Germany", CountryCode = "DE", Servers = new List<Server> { a, b } };
 
             Country clone = germany.Clone();
-            clone.Servers = new List<Server> { b };
+            clone.Servers.Remove(a);
 
             Assert.Equal("Germany", clone.Name);
             Assert.Equal("DE", clone.CountryCode);
+            Assert.Equal(new List<Server> { b }, clone.Servers);
             Assert.Equal(new List<Server> { a, b }, germany.Servers);
         }
 

@@ -17,6 +17,8 @@ namespace ValraTo.Tests
             Assert.True(Validator.IsPasswordValid("secret12"));
             Assert.False(Validator.IsEmailValid(""));
             Assert.False(Validator.IsEmailValid("jane.doe@localhost"));
+            Assert.False(Validator.IsEmailValid("jane@mail.c"));
+            Assert.False(Validator.IsEmailValid("@mail.example.com"));
             Assert.False(Validator.IsPasswordValid(""));
             Assert.False(Validator.IsPasswordValid("secret 12"));
             Assert.False(Validator.IsPasswordValid("abc12"));
@@ -44,6 +46,16 @@ namespace ValraTo.Tests
             Assert.Contains("[count]", (string)strings.GetValue("SERVER_LIST_FETCH_FAILED"));
             Assert.Contains("[curver]", (string)strings.GetValue("NEW_UPDATE_AVAILABLE2"));
         }
+
+        [Fact]
+        public void ALoadedTranslationReplacesTheEnglishText()
+        {
+            var strings = new I18nStrings();
+
+            strings.SetValue("SIGN_IN", "Anmelden");
+
+            Assert.Equal("Anmelden", strings.GetValue("SIGN_IN"));
+        }
     }
 
     public class LogTests : IDisposable
@@ -64,8 +76,8 @@ namespace ValraTo.Tests
         [Fact]
         public void PurgeDropsLinesOlderThanADayAndKeepsNewerOnes()
         {
-            string newer = Stamp(DateTime.Now.AddHours(-1)) + ": (0.000) newer";
-            File.WriteAllLines(logPath, new[] { Stamp(DateTime.Now.AddDays(-3)) + ": (0.000) old", "unstamped", newer, "continued" });
+            string newer = Stamp(DateTime.Now.AddHours(-23)) + ": (0.000) newer";
+            File.WriteAllLines(logPath, new[] { Stamp(DateTime.Now.AddHours(-25)) + ": (0.000) old", "unstamped", newer, "continued" });
 
             Log.PurgeOldLines();
 

@@ -29,7 +29,11 @@ namespace ValraTo.Networking.VPN
 
         public bool TapAdapterExists()
         {
-            return NetworkAdaptersHandler.TapAdapterPresent();
+            foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (adapter.Description == "TAP-Windows Adapter V9") return true;
+            }
+            return false;
         }
 
         public override void Dispose()
