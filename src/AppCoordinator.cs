@@ -548,6 +548,7 @@ namespace ValraTo
                     {
                         Ping p = new Ping();
                         PingReply r = p.Send(connection.CurrentServer.Address);
+                        p.Dispose();
                         if (r.Status == IPStatus.Success)
                         {
                             AppCoordinator.DebugOutput(StaticStrings.PING_TIME + " " + r.RoundtripTime.ToString());
@@ -730,6 +731,7 @@ namespace ValraTo
                                     checkStartInfo.Arguments = "/C route add 0.0.0.0 mask 0.0.0.0 0.0.0.0 if " + adap.InterfaceNumber.ToString();
                                     checkProcess.StartInfo = checkStartInfo;
                                     checkProcess.Start();
+                                    checkProcess.Dispose();
                                     break;
                                 }
                             }

@@ -69,7 +69,7 @@ namespace ValraTo
                             catch (Exception) { }
                             if (didrewrite && oldlinepresent && fs != null)
                             {
-                                Byte[] filecontent = Encoding.Default.GetBytes(s + Environment.NewLine);
+                                Byte[] filecontent = Encoding.UTF8.GetBytes(s + Environment.NewLine);
                                 fs.Write(filecontent, 0, filecontent.Length);
                             }
                         }

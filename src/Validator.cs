@@ -9,7 +9,7 @@ namespace ValraTo
     {
         public static bool IsEmailValid(string email)
         {
-            string pattern = @"^[\w-\.\+]+@([\w-]+\.)+[\w-]{2,4}";
+            string pattern = @"^[\w-\.\+]+@([\w-]+\.)+[\w-]{2,}$";
             return Regex.Match(email, pattern, RegexOptions.IgnoreCase).Success;
         }
 

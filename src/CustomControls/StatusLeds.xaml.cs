@@ -46,11 +46,10 @@ namespace ValraTo.CustomControls
         /// </summary>
         private int animStep = 0;
         /// <summary>
-        /// Static, so all StatusLeds instances share it: the latest startAnimation call on any
-        /// instance decides whether every running timer's frames use StatusConnected (true) or
+        /// Set by this control's latest startAnimation: its frames use StatusConnected (true) or
         /// BVYellow (false).
         /// </summary>
-        private static bool animconnecting = true;
+        private bool animconnecting = true;
 
 
         /// <summary>
@@ -145,7 +144,7 @@ namespace ValraTo.CustomControls
         /// </summary>
         private void startAnimation(bool connecting = true)
         {
-            StatusLeds.animconnecting = connecting;
+            this.animconnecting = connecting;
             if (aTimer != null)
             {
                 aTimer.Stop();
@@ -164,7 +163,8 @@ namespace ValraTo.CustomControls
         /// Runs on a thread-pool thread. The frames go 0 one light, 1 two, 2 three, 3 none, then
         /// wrap through modulo 4, so a full sweep takes four ticks, 1.4 seconds. Each frame is
         /// applied with a synchronous Dispatcher.Invoke at Background priority. Nothing is painted
-        /// when Application.Current is null.
+        /// when Application.Current is null, nor when the animation has stopped before the frame
+        /// runs, so a settled state keeps its colours.
         /// </summary>
         private void TimerTick(Object source, System.Timers.ElapsedEventArgs e)
         {
@@ -181,6 +181,7 @@ namespace ValraTo.CustomControls
                             case 0:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -189,6 +190,7 @@ namespace ValraTo.CustomControls
                             case 1:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -197,6 +199,7 @@ namespace ValraTo.CustomControls
                             case 2:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color3 = Application.Current.Resources["StatusConnected"] as Brush;
@@ -205,6 +208,7 @@ namespace ValraTo.CustomControls
                             case 3:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -224,6 +228,7 @@ namespace ValraTo.CustomControls
                             case 0:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -232,6 +237,7 @@ namespace ValraTo.CustomControls
                             case 1:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -240,6 +246,7 @@ namespace ValraTo.CustomControls
                             case 2:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVYellow"] as Brush;
@@ -248,6 +255,7 @@ namespace ValraTo.CustomControls
                             case 3:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    if (!aTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;

@@ -36,8 +36,8 @@ namespace ValraTo.ViewModels
             get
             {
                 // The getter ignores the stored passwordChar and works from Password instead:
-                // "abc" gives a bullet, while "   " trims to empty and gives a space.
-                if (this.Password.Trim().Length > 0)
+                // "abc" gives a bullet, while "   " or no password yet gives a space.
+                if ((this.Password ?? "").Trim().Length > 0)
                     return "●";
                 else
                     return " ";

@@ -473,9 +473,10 @@ namespace ValraTo.ViewModels
                 });
                 }
             }
-            // Reads the Servers getter. With no filter active, an empty result takes the initial
-            // path: countries and their servers are sorted by name and appended.
-            if (this.Servers.Count == 0)
+            // Works on the stored servers, not on the filtered copy that the Servers getter gives
+            // while a filter is active. An empty list takes the initial path: countries and their
+            // servers are sorted by name and appended.
+            if (this.servers.Count == 0)
             {
                 //add everything
                 countriesfromapi.Sort((a, b) => a.Name.CompareTo(b.Name));
@@ -485,7 +486,7 @@ namespace ValraTo.ViewModels
                 }
                 foreach (Country c in countriesfromapi)
                 {
-                    this.Servers.Add(c);
+                    this.servers.Add(c);
                 }
             }
             else
@@ -495,9 +496,9 @@ namespace ValraTo.ViewModels
                 {
                     var countryapi = countriesfromapi[i];
                     bool countryexists = false;
-                    for (int j = 0; j < Servers.Count; j++)
+                    for (int j = 0; j < servers.Count; j++)
                     {
-                        var countrylocal = Servers[j];
+                        var countrylocal = servers[j];
                         if (countryapi.CountryCode == countrylocal.CountryCode)
                         {
                             countryexists = true;
@@ -545,13 +546,13 @@ namespace ValraTo.ViewModels
                     if (!countryexists)
                     {
                         // New countries are appended at the end rather than sorted into position.
-                        this.Servers.Add(countriesfromapi[i]);
+                        this.servers.Add(countriesfromapi[i]);
                     }
                 }
                 //now we have to go over the countries local list and see if there are countries here that dont exist in the list from api, then we will remove it
-                for (int i = 0; i < Servers.Count; i++)
+                for (int i = 0; i < servers.Count; i++)
                 {
-                    var countrylocal = Servers[i];
+                    var countrylocal = servers[i];
                     bool countryexists = false;
                     for (int j = 0; j < countriesfromapi.Count; j++)
                     {
@@ -562,7 +563,8 @@ namespace ValraTo.ViewModels
                     // ones that remain get their servers re-sorted by name.
                     if (!countryexists)
                     {
-                        this.Servers.Remove(countrylocal);
+                        this.servers.Remove(countrylocal);
+                        i--;
                     }
                     else
                     {
@@ -577,7 +579,10 @@ namespace ValraTo.ViewModels
             }
             else
                 this.Tags.Clear();
-            foreach(Country c in this.Servers)
+            this.allServers.Clear();
+            this.recommendedServers.Clear();
+            this.favoriteServers.Clear();
+            foreach(Country c in this.servers)
             {
                 foreach (Server s in c.Servers)
                 {
@@ -587,8 +592,8 @@ namespace ValraTo.ViewModels
                         this.addTag(tag);
                     }
                     // Every server goes into allServers and favoriteServers whatever its favourite
-                    // flag, and only recommended servers go into recommendedServers. Entries are
-                    // only ever added here, never removed.
+                    // flag, and only recommended servers go into recommendedServers. The lists are
+                    // emptied first, so servers gone from the tree leave them.
                     AddIfNotInList(s, this.allServers);
                     if(s.IsRecommended)
                     {

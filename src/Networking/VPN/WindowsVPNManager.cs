@@ -177,6 +177,7 @@ namespace ValraTo.Networking.VPN
                 while (EntryExists())
                 {
                     AppCoordinator.DebugOutput("Waiting for entry removal");
+                    RemoveEntry();
                     Thread.Sleep(100);
                 }
 
@@ -327,6 +328,7 @@ namespace ValraTo.Networking.VPN
                 AppCoordinator.DebugOutput(err.Message);
             }
             cleanupEntry();
+            disconnectcalled = false;
         }     
     }
 
