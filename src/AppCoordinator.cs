@@ -546,9 +546,8 @@ namespace ValraTo
                 {
                     try
                     {
-                        Ping p = new Ping();
+                        using Ping p = new Ping();
                         PingReply r = p.Send(connection.CurrentServer.Address);
-                        p.Dispose();
                         if (r.Status == IPStatus.Success)
                         {
                             AppCoordinator.DebugOutput(StaticStrings.PING_TIME + " " + r.RoundtripTime.ToString());
