@@ -18,7 +18,7 @@ namespace ValraTo
 
 
         /// <summary>
-        /// This format is 23 characters long, which is why PurgeOldLines reads s.Substring(0, 23).
+        /// PurgeOldLines reads this many leading characters of a line as its timestamp.
         /// </summary>
         static string timeformat = "yyyy-MM-dd HH:mm:ss.fff";
         /// <summary>
@@ -53,7 +53,7 @@ namespace ValraTo
                                     // Short or unstamped lines throw here and are skipped by the
                                     // catch; once copying has started this check is bypassed, so
                                     // such lines are kept.
-                                    DateTime parsedTime = DateTime.ParseExact(s.Substring(0, 23), timeformat, CultureInfo.InvariantCulture);
+                                    DateTime parsedTime = DateTime.ParseExact(s.Substring(0, timeformat.Length), timeformat, CultureInfo.InvariantCulture);
                                     if (DateTime.Compare(parsedTime, DateTime.Now.AddDays(-1)) == -1)
                                         oldlinepresent = true;
                                     if (oldlinepresent)
@@ -91,9 +91,8 @@ namespace ValraTo
         {
             try
             {
-                // Ticks are 100 ns, so dividing by 10,000,000 gives seconds: 15,000,000 ticks
-                // become "1.500".
-                string time = ((DateTime.Now.Ticks - debugLastEntry.Ticks) / 10000000f).ToString("n3");
+                // Ticks are 100 ns, so 15,000,000 ticks become "1.500" seconds.
+                string time = ((DateTime.Now.Ticks - debugLastEntry.Ticks) / (float)TimeSpan.TicksPerSecond).ToString("n3");
                 debugLastEntry = DateTime.Now;
 
                 File.AppendAllText(path, debugLastEntry.ToString(timeformat) + ": (" + time + ") " + line + Environment.NewLine);
