@@ -176,7 +176,7 @@ namespace ValraTo.Networking.VPN
         void StartOpenVPNProcess()
         {
             StateChanged(ConnectionStates.Connecting);
-           var task =  System.Threading.Tasks.Task.Factory.StartNew(() => RunOpenVPN()).ContinueWith((_) =>
+           System.Threading.Tasks.Task.Factory.StartNew(() => RunOpenVPN()).ContinueWith((_) =>
            {
                if (ConnectionState != ConnectionStates.Disconnected)
                {
@@ -188,18 +188,17 @@ namespace ValraTo.Networking.VPN
 
         public void RunOpenVPN()
         {
-            string getBit = "";
-            if(App.isARM64()) getBit = "\\arm64";
-            else getBit = Environment.Is64BitOperatingSystem ? "\\x64" : "\\x86";
-            ProcessStartInfo info = new ProcessStartInfo(AppDomain.CurrentDomain.BaseDirectory + "/Resources/openvpn"+getBit+"\\openvpn.exe")
+            string archFolder = "";
+            if(App.isARM64()) archFolder = "\\arm64";
+            else archFolder = Environment.Is64BitOperatingSystem ? "\\x64" : "\\x86";
+            ProcessStartInfo info = new ProcessStartInfo(AppDomain.CurrentDomain.BaseDirectory + "/Resources/openvpn"+archFolder+"\\openvpn.exe")
             {
                 CreateNoWindow = true,
                 UseShellExecute = false,
                 Verb = "runas",
-                WorkingDirectory = (AppDomain.CurrentDomain.BaseDirectory + "/Resources/openvpn"+getBit),
+                WorkingDirectory = (AppDomain.CurrentDomain.BaseDirectory + "/Resources/openvpn"+archFolder),
                 WindowStyle = ProcessWindowStyle.Hidden
             };
-            _ = configPath;
             info.Arguments = "--config \"" + configPath + "\" --auth-user-pass \"" + credentialsPath + "\"";
             info.RedirectStandardOutput = true;
             info.RedirectStandardInput = true;
