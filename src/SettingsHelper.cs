@@ -451,14 +451,14 @@ namespace ValraTo
 
                 if (ServersList.Count > 0)
                 {
-                    Server server1 = null;
-                    Server server2 = null;
+                    Server firstServer = null;
+                    Server recommendedServer = null;
                     long pingtime = -1;
                     foreach (Serverinfo info in ServersList)
                     {
-                        if (info.available == 1 && info.serverstatus == 1 && server1 == null && HasCurrentProtocol(info))
+                        if (info.available == 1 && info.serverstatus == 1 && firstServer == null && HasCurrentProtocol(info))
                         {
-                            server1 = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
+                            firstServer = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
                                     info.recommended == 1, info.name, info.serverstatus, info.protocol, info.serverload, info.serverloadauto,
                                     info.loadrange, info.openvpn_port_tcp, info.openvpn_port_udp, info.tags, info.wg_dns, info.wg_port, info.wg_public_key, info.available, info.app_default, info.recommended_order);
 
@@ -466,7 +466,7 @@ namespace ValraTo
 
                         if (info.available == 1 && info.serverstatus == 1 && info.recommended == 1 && HasCurrentProtocol(info))
                         {
-                            server2 = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
+                            recommendedServer = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
                                     info.recommended == 1, info.name, info.serverstatus, info.protocol, info.serverload, info.serverloadauto,
                                     info.loadrange, info.openvpn_port_tcp, info.openvpn_port_udp, info.tags, info.wg_dns, info.wg_port, info.wg_public_key, info.available, info.app_default, info.recommended_order);
                         }
@@ -476,7 +476,7 @@ namespace ValraTo
                             if (info.pingtime < pingtime || pingtime == -1)
                             {
                                 pingtime = info.pingtime;
-                                server2 = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
+                                recommendedServer = new Server(info.id, info.city, info.address, info.country, isFavorite(info.id),
                                     info.recommended == 1, info.name, info.serverstatus, info.protocol, info.serverload, info.serverloadauto,
                                     info.loadrange, info.openvpn_port_tcp, info.openvpn_port_udp, info.tags, info.wg_dns, info.wg_port, info.wg_public_key, info.available, info.app_default, info.recommended_order);
                             }
@@ -485,30 +485,30 @@ namespace ValraTo
                     
                     }
 
-                    if (server2 == null)
+                    if (recommendedServer == null)
                     {
-                        Settings.Default.CurrentServer = JsonConvert.SerializeObject(server1);
+                        Settings.Default.CurrentServer = JsonConvert.SerializeObject(firstServer);
                         Settings.Default.Save();
                         try
                         {
-                            addAllowedAddress(IPAddress.Parse(server1.Address.Trim()));
+                            addAllowedAddress(IPAddress.Parse(firstServer.Address.Trim()));
                             SaveAllowedIPList();
                         }
                         catch { }
 
-                        return server1;
+                        return firstServer;
                     }
                     else
                     {
-                        Settings.Default.CurrentServer = JsonConvert.SerializeObject(server2);
+                        Settings.Default.CurrentServer = JsonConvert.SerializeObject(recommendedServer);
                         Settings.Default.Save();
                         try
                         {
-                            addAllowedAddress(IPAddress.Parse(server2.Address.Trim()));
+                            addAllowedAddress(IPAddress.Parse(recommendedServer.Address.Trim()));
                             SaveAllowedIPList();
                         }
                         catch { }
-                        return server2;
+                        return recommendedServer;
                     }
 
                 }
@@ -948,16 +948,16 @@ namespace ValraTo
         {
             if (addr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
-                bool foundaddr = true;
+                bool newaddr = true;
                 foreach (IPAddress eaddr in ServersAddressses)
                 {
                     if (eaddr.Address == addr.Address)
                     {
-                        foundaddr = false;
+                        newaddr = false;
                         break;
                     }
                 }
-                if (foundaddr)
+                if (newaddr)
                 {
                     ServersAddressses.Add(addr);
 
@@ -1028,9 +1028,9 @@ namespace ValraTo
             FwpmGetAppIdFromFileName0(path, out appblob);
             if (appblob != IntPtr.Zero)
             {
-                FWP_BYTE_BLOB mystructure = (FWP_BYTE_BLOB)Marshal.PtrToStructure(appblob, typeof(FWP_BYTE_BLOB));
+                FWP_BYTE_BLOB blob = (FWP_BYTE_BLOB)Marshal.PtrToStructure(appblob, typeof(FWP_BYTE_BLOB));
 
-                return Marshal.PtrToStringAuto(mystructure.data);
+                return Marshal.PtrToStringAuto(blob.data);
             }
             return "";
         }
@@ -1230,14 +1230,14 @@ namespace ValraTo
                 foreach (string valuename in hAppPaths.GetValueNames())
                 {
 
-                    bool pvalue = false;
+                    bool active = false;
 
                     if(enabledApps!=null)
-                        foreach (KeyValuePair<int,bool> kvalue in enabledApps)
+                        foreach (KeyValuePair<int,bool> enabledApp in enabledApps)
                         {
-                            if ((kvalue.Key + "") == valuename)
+                            if ((enabledApp.Key + "") == valuename)
                             {
-                                pvalue = kvalue.Value;
+                                active = enabledApp.Value;
                             }
                         }
 
@@ -1252,7 +1252,7 @@ namespace ValraTo
                             if (appname == null) appname = Path.GetFileName(path);
                             else if (appname.Length > 32)
                                 appname = Path.GetFileName(path);
-                            Applications.Add(new TunnelApplication(appname, path, BitmapToImageSource(IconFromFilePath(path).ToBitmap()), pvalue));
+                            Applications.Add(new TunnelApplication(appname, path, BitmapToImageSource(IconFromFilePath(path).ToBitmap()), active));
                         }
                         catch { }
                     }
