@@ -25,7 +25,7 @@ namespace ValraTo.ViewModels
         private string email;
         private string password;
         private string passwordChar = "●";
-        private bool enabled;
+        private bool isSigningIn;
         private bool isEmailValid;
         private bool isPasswordValid;
 
@@ -106,11 +106,11 @@ namespace ValraTo.ViewModels
         {
             get
             {
-                return this.enabled;
+                return this.isSigningIn;
             }
             set
             {
-                this.enabled = value;
+                this.isSigningIn = value;
                 this.OnPropertyChanged("IsSigningIn");
             }
         }
