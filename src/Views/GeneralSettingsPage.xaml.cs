@@ -7,7 +7,7 @@ namespace ValraTo.Views
 {
     public partial class GeneralSettingsPage : Page
     {
-        private SettingsViewModel viewModel => (SettingsViewModel)DataContext;
+        private GeneralSettingsViewModel viewModel => (GeneralSettingsViewModel)DataContext;
         
         public GeneralSettingsPage()
         {
