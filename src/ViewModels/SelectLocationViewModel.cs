@@ -307,7 +307,7 @@ namespace ValraTo.ViewModels
                     Task.Run(() =>
                     {
                         Thread.Sleep(50);
-                        Application.Current.Dispatcher.Invoke((Action)(() =>
+                        Application.Current.Dispatcher.Invoke(() =>
                         {
                             foreach (var child in treeControl.Items)
                             {
@@ -315,7 +315,7 @@ namespace ValraTo.ViewModels
                                 if (item != null)
                                     ((TreeViewItem)item).ExpandSubtree();
                             }
-                        }), System.Windows.Threading.DispatcherPriority.Background);
+                        }, System.Windows.Threading.DispatcherPriority.Background);
                     });
                 }
                 return list;
@@ -455,7 +455,7 @@ namespace ValraTo.ViewModels
                         // with that code creates it.
                         if(serverapi.serverstatus == 1)
                             countryapi.Servers.Add(new Server(serverapi.id, serverapi.city, serverapi.address,
-                            serverapi.country, isfav: SettingsHelper.isFavorite(serverapi.id), isrecommended: serverapi.recommended == 1 ? true : false,
+                            serverapi.country, isfav: SettingsHelper.isFavorite(serverapi.id), isrecommended: serverapi.recommended == 1,
                             serverapi.name, serverapi.serverstatus, serverapi.protocol, serverapi.serverload, serverapi.serverloadauto, serverapi.loadrange, serverapi.openvpn_port_tcp, serverapi.openvpn_port_udp, serverapi.tags, serverapi.wg_dns, serverapi.wg_port, serverapi.wg_public_key,serverapi.available,serverapi.app_default, serverapi.recommended_order));
                     }
                 }
@@ -469,7 +469,7 @@ namespace ValraTo.ViewModels
                 {
                     Name = Country.CodeToName(serverapi.country),
                     CountryCode = serverapi.country,
-                    Servers = new List<Server> { new Server(serverapi.id, serverapi.city, serverapi.address, serverapi.country, isfav: SettingsHelper.isFavorite(serverapi.id), isrecommended: serverapi.recommended == 1 ? true : false, serverapi.name, serverapi.serverstatus, serverapi.protocol, serverapi.serverload, serverapi.serverloadauto, serverapi.loadrange, serverapi.openvpn_port_tcp, serverapi.openvpn_port_udp, serverapi.tags, serverapi.wg_dns, serverapi.wg_port, serverapi.wg_public_key,serverapi.available,serverapi.app_default, serverapi.recommended_order) }
+                    Servers = new List<Server> { new Server(serverapi.id, serverapi.city, serverapi.address, serverapi.country, isfav: SettingsHelper.isFavorite(serverapi.id), isrecommended: serverapi.recommended == 1, serverapi.name, serverapi.serverstatus, serverapi.protocol, serverapi.serverload, serverapi.serverloadauto, serverapi.loadrange, serverapi.openvpn_port_tcp, serverapi.openvpn_port_udp, serverapi.tags, serverapi.wg_dns, serverapi.wg_port, serverapi.wg_public_key,serverapi.available,serverapi.app_default, serverapi.recommended_order) }
                 });
                 }
             }
@@ -660,10 +660,10 @@ namespace ValraTo.ViewModels
             // countries. Invoke blocks the caller until the refresh has run.
             if (SettingsHelper.ServersList.Count > 0)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     this.RefreshServerList();
-                }), System.Windows.Threading.DispatcherPriority.Background);
+                }, System.Windows.Threading.DispatcherPriority.Background);
             }
         }
         #endregion
