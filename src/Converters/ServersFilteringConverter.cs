@@ -38,11 +38,11 @@ namespace ValraTo.Converters
 
         private bool MatchesCurrentFilters(Server server, String sectiontag)
         {
-            foreach (String ttag in server.Tags)
+            foreach (String servertag in server.Tags)
             {
-                if (ttag == FilteringOptions.tag || FilteringOptions.tag.Equals(""))
+                if (servertag == FilteringOptions.tag || FilteringOptions.tag.Equals(""))
                 {
-                    if (ttag == sectiontag)
+                    if (servertag == sectiontag)
                     {
                         if (server.Name.ToLower().Contains(FilteringOptions.search))
                         {
