@@ -18,7 +18,7 @@ namespace ValraTo.Resources
 {
     public class StaticStrings
     {
-        private static StaticStrings staticthis;
+        private static StaticStrings instance;
         private static I18nStrings i18N = new I18nStrings();
         private static List<INotify> registrants = new List<INotify>();
 
@@ -277,10 +277,10 @@ namespace ValraTo.Resources
 
         public static StaticStrings GetInstance(INotify caller)
         {
-            if (staticthis == null) staticthis = new StaticStrings();
+            if (instance == null) instance = new StaticStrings();
             AddCaller(caller);
 
-            return staticthis;
+            return instance;
         }
 
         public static void LoadLanguage(List<KeyValuePair<string, string>> strings)
