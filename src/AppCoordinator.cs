@@ -1657,12 +1657,12 @@ namespace ValraTo
                 locationView.OnFavoritesChange += () =>
                 {
                     SettingsHelper.SaveFavorites(viewModel.servers);
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("Servers");
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("FavoriteServers");
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("RecommendedServers");
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("RecentServers");
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("NoResults");
-                    ((SelectLocationViewModel)locationView.DataContext).OnPropertyChanged("AllServers");
+                    viewModel.OnPropertyChanged("Servers");
+                    viewModel.OnPropertyChanged("FavoriteServers");
+                    viewModel.OnPropertyChanged("RecommendedServers");
+                    viewModel.OnPropertyChanged("RecentServers");
+                    viewModel.OnPropertyChanged("NoResults");
+                    viewModel.OnPropertyChanged("AllServers");
                 };
                 locationView.InitializeSections();
                 viewModel.updateSections();
