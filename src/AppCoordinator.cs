@@ -1334,7 +1334,7 @@ namespace ValraTo
                         {
                             canshowprompt = false;
                             e.Cancel = true;
-                            CustomDialog updateNav = new CustomDialog(
+                            CustomDialog exitPrompt = new CustomDialog(
                                 StaticStrings.APP_MINIMIZE_NOTICE,
                                 ValraTo.Resources.StaticStrings.APP_MINIMIZE_TITLE,
                                 ValraTo.Resources.StaticStrings.APP_MINIMIZE_MINIMIZE_BTN,
@@ -1360,8 +1360,8 @@ namespace ValraTo
                                 {
                                     canshowprompt = true;
                                 }, true, "");
-                            updateNav.Show();
-                            updateNav.Topmost = true;
+                            exitPrompt.Show();
+                            exitPrompt.Topmost = true;
                         }
                         else
                         {
@@ -1525,7 +1525,7 @@ namespace ValraTo
                                         {
                                             msg = StaticStrings.AUTO_CONNECT_IS_CONNECTED_NOTICE;
                                         }
-                                        CustomDialog updateNav = new CustomDialog(
+                                        CustomDialog connectPrompt = new CustomDialog(
                                             msg,
                                             StaticStrings.AUTO_CONNECT_TITLE,
                                             StaticStrings.AUTO_CONNECT_CONNECT_BTN,
@@ -1592,8 +1592,8 @@ namespace ValraTo
                                             {
                                                 canshowconnectprompt = true;
                                             }, true, "");
-                                        updateNav.Show();
-                                        updateNav.Topmost = true;
+                                        connectPrompt.Show();
+                                        connectPrompt.Topmost = true;
                                     }
                                     return;
                                 } 
