@@ -2018,17 +2018,17 @@ namespace ValraTo
                                     count++;
                                 }
                             }
-                            string[] uploadTokensv2 = new string[count];
+                            string[] nonEmptyUploadTokens = new string[count];
                             count = 0;
                             foreach (string item in uploadTokens)
                             {
                                 if (item.Length > 0)
                                 {
-                                    uploadTokensv2[count] = item;
+                                    nonEmptyUploadTokens[count] = item;
                                     count++;
                                 }
                             }
-                            string response = await ApiManager.ZenDeskSubmitTicket(SettingsHelper.Email, SettingsHelper.Fullname, supportRequestViewModel.Body, supportRequestViewModel.Subject, uploadTokensv2);
+                            string response = await ApiManager.ZenDeskSubmitTicket(SettingsHelper.Email, SettingsHelper.Fullname, supportRequestViewModel.Body, supportRequestViewModel.Subject, nonEmptyUploadTokens);
                             ////Delete temp log file
                             if (zipfilepath.Length > 0)
                             {
