@@ -601,26 +601,26 @@ namespace ValraTo
 
             if (!WFPWrapper.driverServiceExist())
             {
-                Process checkProcess = new Process();
-                ProcessStartInfo checkStartInfo = new ProcessStartInfo();
-                checkStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                checkStartInfo.FileName = "cmd.exe";
-                checkStartInfo.Verb = "runas";
-                checkStartInfo.Arguments = "/C RunDLL32.Exe SETUPAPI.DLL,InstallHinfSection DefaultUninstall 132 " + Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\driver\\GaltaviaSplitTunneling.inf";
-                checkProcess.StartInfo = checkStartInfo;
-                checkProcess.Start();
-                checkProcess.WaitForExit();
-                checkProcess.Close();
-                checkStartInfo.Arguments = "/C sc delete GaltaviaWFPCallouts";
-                checkProcess.StartInfo = checkStartInfo;
-                checkProcess.Start();
-                checkProcess.WaitForExit();
-                checkProcess.Close(); 
-                checkStartInfo.Arguments = "/C RunDLL32.Exe syssetup,SetupInfObjectInstallAction DefaultInstall 132 " + Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\driver\\GaltaviaSplitTunneling.inf";
-                checkProcess.StartInfo = checkStartInfo;
-                checkProcess.Start();
-                checkProcess.WaitForExit();
-                checkProcess.Close();
+                Process driverProcess = new Process();
+                ProcessStartInfo driverStartInfo = new ProcessStartInfo();
+                driverStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                driverStartInfo.FileName = "cmd.exe";
+                driverStartInfo.Verb = "runas";
+                driverStartInfo.Arguments = "/C RunDLL32.Exe SETUPAPI.DLL,InstallHinfSection DefaultUninstall 132 " + Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\driver\\GaltaviaSplitTunneling.inf";
+                driverProcess.StartInfo = driverStartInfo;
+                driverProcess.Start();
+                driverProcess.WaitForExit();
+                driverProcess.Close();
+                driverStartInfo.Arguments = "/C sc delete GaltaviaWFPCallouts";
+                driverProcess.StartInfo = driverStartInfo;
+                driverProcess.Start();
+                driverProcess.WaitForExit();
+                driverProcess.Close(); 
+                driverStartInfo.Arguments = "/C RunDLL32.Exe syssetup,SetupInfObjectInstallAction DefaultInstall 132 " + Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\driver\\GaltaviaSplitTunneling.inf";
+                driverProcess.StartInfo = driverStartInfo;
+                driverProcess.Start();
+                driverProcess.WaitForExit();
+                driverProcess.Close();
                 DebugOutput("Split tunneling driver reinstall attempt");
                 WFPWrapper.StartTunnelService();
                 if (!WFPWrapper.driverServiceExist()) SettingsHelper.SplitTunnelingEnabled = false;
@@ -628,20 +628,20 @@ namespace ValraTo
 
             if (!NetworkAdaptersHandler.TapAdapterPresent())
             {
-                Process checkProcess = new Process();
-                ProcessStartInfo checkStartInfo = new ProcessStartInfo();
-                checkStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                checkStartInfo.Verb = "runas";
-                checkStartInfo.Arguments = "/S";
+                Process tapProcess = new Process();
+                ProcessStartInfo tapStartInfo = new ProcessStartInfo();
+                tapStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                tapStartInfo.Verb = "runas";
+                tapStartInfo.Arguments = "/S";
                 if (Environment.OSVersion.Version.Major >= 10)
-                    checkStartInfo.FileName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\openvpn\\tap-windows-9.24.2-I601-Win10.exe";
+                    tapStartInfo.FileName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\openvpn\\tap-windows-9.24.2-I601-Win10.exe";
                 else
-                    checkStartInfo.FileName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\openvpn\\tap-windows-9.24.2-I601-Win7.exe";
+                    tapStartInfo.FileName = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + "\\Resources\\openvpn\\tap-windows-9.24.2-I601-Win7.exe";
 
-                checkProcess.StartInfo = checkStartInfo;
-                checkProcess.Start();
-                checkProcess.WaitForExit();
-                checkProcess.Close();
+                tapProcess.StartInfo = tapStartInfo;
+                tapProcess.Start();
+                tapProcess.WaitForExit();
+                tapProcess.Close();
                 if (!NetworkAdaptersHandler.TapAdapterPresent()) SettingsHelper.EnableOpenVPN = false;
             }
 
@@ -722,15 +722,15 @@ namespace ValraTo
                             {
                                 if (adap.Type == AdapterType.LocalNetwork)
                                 {
-                                    Process checkProcess = new Process();
-                                    ProcessStartInfo checkStartInfo = new ProcessStartInfo();
-                                    checkStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                                    checkStartInfo.FileName = "cmd.exe";
-                                    checkStartInfo.Verb = "runas";
-                                    checkStartInfo.Arguments = "/C route add 0.0.0.0 mask 0.0.0.0 0.0.0.0 if " + adap.InterfaceNumber.ToString();
-                                    checkProcess.StartInfo = checkStartInfo;
-                                    checkProcess.Start();
-                                    checkProcess.Dispose();
+                                    Process routeProcess = new Process();
+                                    ProcessStartInfo routeStartInfo = new ProcessStartInfo();
+                                    routeStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                                    routeStartInfo.FileName = "cmd.exe";
+                                    routeStartInfo.Verb = "runas";
+                                    routeStartInfo.Arguments = "/C route add 0.0.0.0 mask 0.0.0.0 0.0.0.0 if " + adap.InterfaceNumber.ToString();
+                                    routeProcess.StartInfo = routeStartInfo;
+                                    routeProcess.Start();
+                                    routeProcess.Dispose();
                                     break;
                                 }
                             }
