@@ -58,7 +58,7 @@ namespace ValraTo
         private bool afterLoginProblemPopupUp = false;
         private static bool miniViewActive = false;
         private bool isUserSignedIn = false;
-        public static bool skipBallon = false;
+        public static bool skipBalloon = false;
 
         private bool canshowprompt = true;
         private bool canshowconnectprompt = true;
@@ -226,8 +226,8 @@ namespace ValraTo
                         }
                         break;
                     case ConnectionStates.Connected:
-                        Stream iconStrean = Application.GetResourceStream(new Uri("pack://application:,,,/Images/Application/icon.ico")).Stream;
-                        trayIcon.Icon = new System.Drawing.Icon(iconStrean);
+                        Stream connectedIconStream = Application.GetResourceStream(new Uri("pack://application:,,,/Images/Application/icon.ico")).Stream;
+                        trayIcon.Icon = new System.Drawing.Icon(connectedIconStream);
 
                         foreach (System.Windows.Forms.MenuItem item in trayIcon.ContextMenu.MenuItems)
                         {
@@ -481,7 +481,7 @@ namespace ValraTo
 
         private void quitMenuItem_Click(Object sender, EventArgs e)
         {
-            skipBallon = true;
+            skipBalloon = true;
             trayIcon.Visible = false;
             Application.Current.Shutdown();
         }
@@ -952,11 +952,11 @@ namespace ValraTo
                         {
                             currentPage.ShowAlert(StaticStrings.CANNOT_CONNECT_TO_API, false, () =>
                             {
-                                skipBallon = true;
+                                skipBalloon = true;
                                 Application.Current.Shutdown();
                             }, () =>
                             {
-                                skipBallon = true;
+                                skipBalloon = true;
                                 Application.Current.Shutdown();
                             }, "Ok", "Cancel");
                         }
@@ -1195,11 +1195,11 @@ namespace ValraTo
                     {
                         AlertPopup(StaticStrings.SERVER_LIST_FETCH_FAILED.Replace("[count]", ServerFetchCount.ToString()), () =>
                         {
-                            skipBallon = true;
+                            skipBalloon = true;
                             Application.Current.Shutdown();
                         }, () =>
                         {
-                            skipBallon = true;
+                            skipBalloon = true;
                             Application.Current.Shutdown();
                         });
                     }), System.Windows.Threading.DispatcherPriority.Background);
@@ -1352,7 +1352,7 @@ namespace ValraTo
                                 {
                                     SettingsHelper.PromptOnExit = !ask;
                                     if (ask == true) SettingsHelper.MinimizeOnExit = false;
-                                    skipBallon = true;
+                                    skipBalloon = true;
                                     trayIcon.Visible = false;
                                     Application.Current.Shutdown();
                                 },
@@ -1378,7 +1378,7 @@ namespace ValraTo
                         }
                         else
                         {
-                            skipBallon = true;
+                            skipBalloon = true;
                         }
                     }
                 };
@@ -1386,8 +1386,8 @@ namespace ValraTo
                 {
                     if (!welcomeWindow.IsVisible)
                     {
-                        if (!skipBallon && trayIcon !=null) trayIcon.ShowBalloonTip(1500, "ValraTo", StaticStrings.MINIMIZED_TO_TRAY_BALLON, trayIcon.BalloonTipIcon);
-                        skipBallon = false;
+                        if (!skipBalloon && trayIcon !=null) trayIcon.ShowBalloonTip(1500, "ValraTo", StaticStrings.MINIMIZED_TO_TRAY_BALLON, trayIcon.BalloonTipIcon);
+                        skipBalloon = false;
                     }
                 };
                 Application.Current.MainWindow = welcomeWindow;

@@ -943,13 +943,13 @@ namespace ValraTo
         public static ConnectionStates ConnectionState;
 
 
-        static List<IPAddress> ServersAddressses = new  List<IPAddress>();
+        static List<IPAddress> ServersAddresses = new  List<IPAddress>();
         public static void addAllowedAddress(IPAddress addr)
         {
             if (addr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
                 bool newaddr = true;
-                foreach (IPAddress eaddr in ServersAddressses)
+                foreach (IPAddress eaddr in ServersAddresses)
                 {
                     if (eaddr.Address == addr.Address)
                     {
@@ -959,7 +959,7 @@ namespace ValraTo
                 }
                 if (newaddr)
                 {
-                    ServersAddressses.Add(addr);
+                    ServersAddresses.Add(addr);
 
                     AppCoordinator.DebugOutput("Added allow IP for " + addr.ToString());
                 }
@@ -991,7 +991,7 @@ namespace ValraTo
                 hAllowedAddr.DeleteValue(valuename);
 
             int i = 0;
-            foreach (IPAddress addr in ServersAddressses)
+            foreach (IPAddress addr in ServersAddresses)
             {
                 if (addr.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                 {

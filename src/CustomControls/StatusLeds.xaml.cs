@@ -26,8 +26,8 @@ namespace ValraTo.CustomControls
         /// Level and ConnectionStatus register the same callback. WPF calls it only when the
         /// effective value changes, so assigning the current value again repaints nothing.
         /// </summary>
-        public static readonly DependencyProperty level = DependencyProperty.Register("Level", typeof(byte), typeof(StatusLeds), new PropertyMetadata((byte)0, new PropertyChangedCallback(OnDepencyChanged)));
-        public static readonly DependencyProperty connectionStatus = DependencyProperty.Register("ConnectionStatus", typeof(ConnectionStates), typeof(StatusLeds), new PropertyMetadata(ConnectionStates.Disconnected, new PropertyChangedCallback(OnDepencyChanged)));
+        public static readonly DependencyProperty level = DependencyProperty.Register("Level", typeof(byte), typeof(StatusLeds), new PropertyMetadata((byte)0, new PropertyChangedCallback(OnDependencyChanged)));
+        public static readonly DependencyProperty connectionStatus = DependencyProperty.Register("ConnectionStatus", typeof(ConnectionStates), typeof(StatusLeds), new PropertyMetadata(ConnectionStates.Disconnected, new PropertyChangedCallback(OnDependencyChanged)));
         /// <summary>
         /// The default brush is looked up in the application resources once, when the class's
         /// static fields are initialised, and is shared by every instance.
@@ -56,7 +56,7 @@ namespace ValraTo.CustomControls
         /// Branches on e.Property.Name because both registered properties route here; the sender is
         /// the StatusLeds whose value changed.
         /// </summary>
-        private static void OnDepencyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnDependencyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var SL = (StatusLeds)sender;
             if (e.Property.Name == "ConnectionStatus")
@@ -287,7 +287,7 @@ namespace ValraTo.CustomControls
         }
         #endregion
         /// <summary>
-        /// Setting this runs OnDepencyChanged, which sets the brushes and starts or stops the
+        /// Setting this runs OnDependencyChanged, which sets the brushes and starts or stops the
         /// animation.
         /// </summary>
         public ConnectionStates ConnectionStatus
