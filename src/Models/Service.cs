@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace ValraTo.Models
 {
-    #region Connected Serivce
+    #region Connected Service
     public class Service
     {
         public int PackageId { get; set; }
