@@ -39,7 +39,7 @@ namespace ValraTo.CustomControls
         /// Replaced on each startAnimation; stopAnimation disposes it but leaves the reference in
         /// place.
         /// </summary>
-        private System.Timers.Timer aTimer = null;
+        private System.Timers.Timer animTimer = null;
         /// <summary>
         /// Frame index from 0 to 3 of the running animation, advanced on the timer thread after
         /// each frame.
@@ -145,18 +145,18 @@ namespace ValraTo.CustomControls
         private void startAnimation(bool connecting = true)
         {
             this.animconnecting = connecting;
-            if (aTimer != null)
+            if (animTimer != null)
             {
-                aTimer.Stop();
-                aTimer.Dispose();
+                animTimer.Stop();
+                animTimer.Dispose();
             }
             animStep = 0;
             // AutoReset true makes Elapsed repeat every 350 ms until stopped; setting Enabled
             // starts it.
-            aTimer = new System.Timers.Timer(350);
-            aTimer.Elapsed += TimerTick;
-            aTimer.AutoReset = true;
-            aTimer.Enabled = true;
+            animTimer = new System.Timers.Timer(350);
+            animTimer.Elapsed += TimerTick;
+            animTimer.AutoReset = true;
+            animTimer.Enabled = true;
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace ValraTo.CustomControls
                             case 0:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -190,7 +190,7 @@ namespace ValraTo.CustomControls
                             case 1:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -199,7 +199,7 @@ namespace ValraTo.CustomControls
                             case 2:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color2 = Application.Current.Resources["StatusConnected"] as Brush;
                                     this.Color3 = Application.Current.Resources["StatusConnected"] as Brush;
@@ -208,7 +208,7 @@ namespace ValraTo.CustomControls
                             case 3:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -228,7 +228,7 @@ namespace ValraTo.CustomControls
                             case 0:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -237,7 +237,7 @@ namespace ValraTo.CustomControls
                             case 1:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -246,7 +246,7 @@ namespace ValraTo.CustomControls
                             case 2:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVYellow"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVYellow"] as Brush;
@@ -255,7 +255,7 @@ namespace ValraTo.CustomControls
                             case 3:
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    if (!aTimer.Enabled) return;
+                                    if (!animTimer.Enabled) return;
                                     this.Color1 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color2 = Application.Current.Resources["BVGrey"] as Brush;
                                     this.Color3 = Application.Current.Resources["BVGrey"] as Brush;
@@ -274,15 +274,15 @@ namespace ValraTo.CustomControls
         }
 
         /// <summary>
-        /// Leaves aTimer pointing at the disposed timer until startAnimation replaces it. Every
+        /// Leaves animTimer pointing at the disposed timer until startAnimation replaces it. Every
         /// settled state calls this, and before the first animation it does nothing.
         /// </summary>
         private void stopAnimation()
         {
-            if (aTimer != null)
+            if (animTimer != null)
             {
-                aTimer.Stop();
-                aTimer.Dispose();
+                animTimer.Stop();
+                animTimer.Dispose();
             }
         }
         #endregion
